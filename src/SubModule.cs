@@ -15,8 +15,7 @@ namespace BannerFixer
         public class SetClanRelatedRulesPatch
         {
             /// <summary>
-            /// Returning false skips SetClanRelatedRules entirely, so every other rule it would set
-            /// is left unchanged; only background colour editing is forced on.
+            /// Returning true runs SetClanRelatedRules with background colour editing forced on.
             /// </summary>
             private static bool Prefix(ref bool canChangeBackgroundColor)
             {
@@ -25,8 +24,8 @@ namespace BannerFixer
                     // Enable background color changes
                     canChangeBackgroundColor = true;
 
-                    // Skip the original method
-                    return false;
+                    // Run the original method with it
+                    return true;
                 }
                 catch
                 {

@@ -46,6 +46,13 @@ public class SubModuleTests
     }
 
     [Fact]
+    public void EditorInAKingdomCanChangeTheBackground()
+    {
+        Clan.PlayerClan.Kingdom = _kingdom;
+        Assert.True(new MBBannerEditorGauntletScreen(Clan.PlayerClan).DataSource.CanChangeBackgroundColor);
+    }
+
+    [Fact]
     public void DoneInAKingdomGivesItAndItsOtherClansTheColours()
     {
         Clan.PlayerClan.Kingdom = _kingdom;
