@@ -52,7 +52,7 @@ namespace BannerFixer
             }
         }
 
-        public static bool ResetKingdomColor(Clan playerClan)
+        public static bool IsInKingdom(Clan playerClan)
         {
             if (playerClan.Kingdom != null)
             {
@@ -78,7 +78,7 @@ namespace BannerFixer
 
                     // Only the kingdom case is handled; a clan with no kingdom keeps just its own
                     // banner.
-                    if (ResetKingdomColor(playerClan))
+                    if (IsInKingdom(playerClan))
                     {
                         Kingdom kingdom = playerClan.Kingdom;
 
